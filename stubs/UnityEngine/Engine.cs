@@ -23,7 +23,7 @@ namespace UnityEngine
         {
             GameObject copy = new GameObject(original.name + "(Clone)");
             copy.layer = original.layer;
-            copy.active = original.active;
+            copy.activeInHierarchy = original.activeInHierarchy;
             copy.transform.position = position;
             copy.transform.rotation = rotation;
             foreach (Component c in original.components)
@@ -54,7 +54,6 @@ namespace UnityEngine
     {
         public Transform transform;
         public int layer;
-        internal bool active = true;
         internal bool kept;
         internal List<Component> components = new List<Component>();
 
@@ -67,11 +66,11 @@ namespace UnityEngine
             Engine.objects.Add(this);
         }
 
-        public bool activeInHierarchy { get { return active; } }
+        public bool activeInHierarchy { get; internal set; } = true;
 
         public void SetActive(bool value)
         {
-            active = value;
+            activeInHierarchy = value;
         }
 
         public T GetComponent<T>() where T : class
