@@ -265,7 +265,7 @@ namespace UnityEngine
                 {
                     invokes.Remove(r);
                 }
-                else if (Time.time >= r.due - 1e-4f)
+                else if (Reached(r.due))
                 {
                     invokes.Remove(r);
                     Call(r.owner, r.method);
@@ -311,11 +311,17 @@ namespace UnityEngine
             return s.gameObject.activeInHierarchy && objects.Contains(s.gameObject);
         }
 
+        // Game time has come to due, allowing for float steps.
+        static bool Reached(float due)
+        {
+            return Time.time >= due - 1e-4f;
+        }
+
         static bool Due(Routine r)
         {
             if (r.wait is WaitForSeconds)
             {
-                return Time.time >= r.due - 1e-4f;
+                return Reached(r.due);
             }
             if (r.wait is WWW w)
             {

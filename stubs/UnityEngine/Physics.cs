@@ -87,7 +87,6 @@ namespace UnityEngine
             Vector2 p = (Vector2)transform.position + velocity * dt;
             transform.rotation.angle += angularVelocity * dt;
 
-            List<BoxCollider2D> nowTouching = new List<BoxCollider2D>();
             foreach (BoxCollider2D wall in boxes.Where(b => !b.isTrigger && b.Contains(p, 0)))
             {
                 Vector2 normal = wall.PushOut(ref p);
