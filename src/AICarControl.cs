@@ -24,6 +24,7 @@ public class AICarControl : MonoBehaviour
     GameObject currentSkidMarks;
     public LayerMask wall;
     bool onWall;
+    bool reversing;
     public bool halfway;
     Vector3 pausePosition;
     public AudioSource tireSqueel;
@@ -63,7 +64,7 @@ public class AICarControl : MonoBehaviour
             Physics2D.Raycast((transform.position + new Vector3(0, -.5f, 0)), transform.up, 1, wall) ||
             Physics2D.Raycast(transform.position, transform.up, 2, wall))
         {
-            if (!onWall)
+            if (!onWall && !reversing)
             {
                 StartCoroutine(reverse());
             }
@@ -191,6 +192,7 @@ public class AICarControl : MonoBehaviour
     }
     IEnumerator reverse()
     {
+        reversing = true;
         // Gives up on reversing after 10 checks (about 1 s) instead of 30.
         for (int i = 0; i < 10; i++)
         {
@@ -198,6 +200,7 @@ public class AICarControl : MonoBehaviour
                 !Physics2D.Raycast((transform.position + new Vector3(0, -.5f, 0)), transform.up, 2, wall) &&
                 !Physics2D.Raycast(transform.position, transform.up, 2, wall))
             {
+                reversing = false;
                 yield break;
             }
             yield return new WaitForSeconds(.1f);
@@ -228,6 +231,7 @@ public class AICarControl : MonoBehaviour
 
         }
         onWall = false;
+        reversing = false;
     }
     private void OnTriggerEnter2D(Collider2D col)
     {

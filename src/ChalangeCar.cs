@@ -29,6 +29,7 @@ public class ChalangeCar : MonoBehaviour
     GameObject currentSkidMarks;
     public LayerMask wall;
     bool onWall;
+    bool reversing;
     public bool halfway;
     Vector3 pausePosition;
     public AudioSource tireSqueel;
@@ -70,7 +71,7 @@ public class ChalangeCar : MonoBehaviour
             Physics2D.Raycast((transform.position + new Vector3(0, -.5f, 0)), transform.up, 1, wall) ||
             Physics2D.Raycast(transform.position, transform.up, 2, wall))
         {
-            if (!onWall)
+            if (!onWall && !reversing)
             {
                 StartCoroutine(reverse());
             }
@@ -210,12 +211,14 @@ public class ChalangeCar : MonoBehaviour
     }
     IEnumerator reverse()
     {
+        reversing = true;
         for (int i = 0; i < 30; i++)
         {
             if (!Physics2D.Raycast((transform.position + new Vector3(0, .5f, 0)), transform.up, 2, wall) &&
                 !Physics2D.Raycast((transform.position + new Vector3(0, -.5f, 0)), transform.up, 2, wall) &&
                 !Physics2D.Raycast(transform.position, transform.up, 2, wall))
             {
+                reversing = false;
                 yield break;
             }
             yield return new WaitForSeconds(.1f);
@@ -245,6 +248,7 @@ public class ChalangeCar : MonoBehaviour
 
         }
         onWall = false;
+        reversing = false;
     }
   
     private void OnTriggerEnter2D(Collider2D col)

@@ -28,6 +28,7 @@ public class car : MonoBehaviour
     GameObject currentSkidMarks;
     public LayerMask wall;
     bool onWall;
+    bool reversing;
     public bool halfway;
     public Manager manager;
     bool pit;
@@ -55,9 +56,9 @@ public class car : MonoBehaviour
                 Physics2D.Raycast((transform.position + new Vector3(0, -.5f, 0)), transform.up, 2, wall) ||
                 Physics2D.Raycast(transform.position, transform.up, 2, wall))
             {
-                // Only one reverse coroutine runs at a time; onWall is set only after the
-                // coroutine's wait, so hits during that wait can start extra coroutines.
-                if (!onWall)
+                // Only one reverse coroutine runs at a time; reversing covers its wait, before
+                // onWall is set.
+                if (!onWall && !reversing)
                 {
                     StartCoroutine(reverse());
                 }
@@ -251,6 +252,7 @@ public class car : MonoBehaviour
         }
     IEnumerator reverse()
     {
+        reversing = true;
         // Waits up to 30 checks 0.1 s apart (about 3 s); if the rays clear in that time, the car
         // never reverses.
         for (int i = 0; i < 30; i++)
@@ -259,6 +261,7 @@ public class car : MonoBehaviour
                 !Physics2D.Raycast((transform.position + new Vector3(0, -.5f, 0)), transform.up, 2, wall) &&
                 !Physics2D.Raycast(transform.position, transform.up, 2, wall))
             {
+                reversing = false;
                 yield break;
             }
             yield return new WaitForSeconds(.1f);
@@ -292,6 +295,7 @@ public class car : MonoBehaviour
 
         }
         onWall = false;
+        reversing = false;
     } private void OnTriggerEnter2D(Collider2D col)
     {
         if (col.gameObject.name == "Half")

@@ -67,6 +67,19 @@ public class Jobs
         Engine.Step();
     }
 
+    // The fastest that a car, which faces +x, moves back along x in the steps.
+    static float BackOffSpeed(Component c, int steps)
+    {
+        float fastest = 0;
+        for (int i = 0; i < steps; i++)
+        {
+            float x = c.transform.position.x;
+            Engine.Step();
+            fastest = Math.Max(fastest, (x - c.transform.position.x) / Time.fixedDeltaTime);
+        }
+        return fastest;
+    }
+
     static int Count(string name)
     {
         return Engine.objects.Count(o => o.name == name);
@@ -140,12 +153,12 @@ public class Jobs
         Steps(8);
         Assert.Equal(1, Count("crash(Clone)"));
 
-        // Kept facing the wall, it waits, backs off, then drives on.
+        // Kept facing the wall, it waits, backs off no faster than speed 2, then drives on.
         Steps(100);
         Assert.True(player.transform.position.x > 39.9f);
-        Steps(70);
+        Assert.InRange(BackOffSpeed(player, 130), 1.9f, 2.1f);
         Assert.True(player.transform.position.x < 38 && Body(player).velocity.x < 0);
-        Steps(50);
+        Steps(70);
         Assert.True(Body(player).velocity.x > 0);
     }
 
@@ -203,6 +216,9 @@ public class Jobs
         Assert.Equal("lap : 1/2", Text("laps"));
         Steps(10);
         Assert.NotEqual(start, player.transform.position);
+        // Held facing a wall, it backs off no faster than speed 2.
+        Place(player, 39, -20, 9);
+        Assert.InRange(BackOffSpeed(player, 300), 1.9f, 2.1f);
 
         Cross(player, "Half");
         Cross(player, "Finish");
@@ -271,6 +287,12 @@ public class Jobs
         Cross(rival, "Finish");
         Assert.Equal(2, rival.lapsDone);
         Assert.Equal(1, Find<ChalangeCar>().carsCompleted);
+
+        // Driven at a wall, it backs off no faster than speed 2.
+        driver.nodes[driver.currentNode].position = new Vector3(60, -20, 0);
+        Place(rival, 39, -20, 9);
+        rival.transform.rotation.angle = -90;
+        Assert.InRange(BackOffSpeed(rival, 200), 1.9f, 2.1f);
     }
 
     [Fact]
