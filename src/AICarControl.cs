@@ -167,7 +167,7 @@ public class AICarControl : MonoBehaviour
             if (currentSkidMarks != null)
             {
                 currentSkidMarks = null;
-                float velocityDirectionAmmount = new Vector2((transform.up.x * rb.velocity.x), (transform.up.y * rb.velocity.y)).magnitude;
+                float velocityDirectionAmmount = Vector3.Dot(transform.up, rb.velocity);
                 rb.velocity = Vector2.Lerp(rb.velocity, new Vector2(transform.up.x, transform.up.y) * velocityDirectionAmmount, straightener);
 
 

@@ -206,9 +206,9 @@ public class car : MonoBehaviour
                 if (currentSkidMarks != null)
                 {
                     currentSkidMarks = null;
-                    // Component-wise product of facing and velocity, not a dot product; its
-                    // magnitude is the speed kept along the heading.
-                    float velocityDirectionAmmount = new Vector2((transform.up.x * rb.velocity.x), (transform.up.y * rb.velocity.y)).magnitude;
+                    // Dot product of facing and velocity: the speed kept along the heading,
+                    // negative when moving backwards.
+                    float velocityDirectionAmmount = Vector3.Dot(transform.up, rb.velocity);
                     rb.velocity = Vector2.Lerp(rb.velocity, new Vector2(transform.up.x, transform.up.y) * velocityDirectionAmmount, straightener);
 
 
