@@ -35,14 +35,14 @@ public class upload : MonoBehaviour {
     /// only if it is already pure ASCII letters.
     /// </summary>
     public bool uploadReferal(string referal) {
-        WebClient client = new WebClient();
+        using WebClient client = new WebClient();
         byte[] url = client.DownloadData("http://games.example/referalpeople.txt");
         string urlString = Encoding.UTF8.GetString(url);
         string[] list = urlString.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
         bool switchIT = false;
         foreach (string p in list)
         {
-            if(filterString(p) == referal)
+            if(referal != string.Empty && filterString(p) == referal)
             {
                 switchIT = true;
             }
@@ -51,6 +51,8 @@ public class upload : MonoBehaviour {
         {
             // Must be set before the coroutine starts, because the coroutine reads this field.
             currentReferal = referal;
+            done = false;
+            failed = false;
         // The string must match the coroutine's method name exactly. True means the upload
         // started, not that it finished.
         StartCoroutine("UploadReferals");
