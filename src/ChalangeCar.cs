@@ -71,7 +71,7 @@ public class ChalangeCar : MonoBehaviour
             Physics2D.Raycast((transform.position + new Vector3(0, -.5f, 0)), transform.up, 1, wall) ||
             Physics2D.Raycast(transform.position, transform.up, 2, wall))
         {
-            if (!onWall && !reversing)
+            if (!reversing)
             {
                 StartCoroutine(reverse());
             }

@@ -56,9 +56,9 @@ public class car : MonoBehaviour
                 Physics2D.Raycast((transform.position + new Vector3(0, -.5f, 0)), transform.up, 2, wall) ||
                 Physics2D.Raycast(transform.position, transform.up, 2, wall))
             {
-                // Only one reverse coroutine runs at a time; reversing covers its wait, before
-                // onWall is set.
-                if (!onWall && !reversing)
+                // Only one reverse coroutine runs at a time; reversing covers all of it, the
+                // wait before onWall is set included.
+                if (!reversing)
                 {
                     StartCoroutine(reverse());
                 }
