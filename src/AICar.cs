@@ -10,7 +10,7 @@ public class AICar : MonoBehaviour
     public int currentNode;
     private void Start()
     {
-        carControl = gameObject.GetComponent<AICarControl>() as AICarControl;
+        carControl = gameObject.GetComponent<AICarControl>();
 
         nextNode = nodes[0];
       

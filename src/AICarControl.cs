@@ -107,7 +107,7 @@ public class AICarControl : MonoBehaviour
 
 
 
-                float? correctedVelocityTurn = 0;
+                float correctedVelocityTurn = 0;
                 if (!paused)
                 {
                     if (leftBtn)
@@ -126,7 +126,7 @@ public class AICarControl : MonoBehaviour
                         buttonPressedWhenSlow = true;
                     }
                 }
-                rb.AddTorque((float)correctedVelocityTurn * Time.fixedDeltaTime * turnSpeed);
+                rb.AddTorque(correctedVelocityTurn * Time.fixedDeltaTime * turnSpeed);
                 rb.drag = (velocityDirecitonTowardsCarTurn * driftDrag) + minDriftDrag + .5f;
                 if (currentSkidMarks == null)
                 {
@@ -141,7 +141,7 @@ public class AICarControl : MonoBehaviour
         
         else
         {
-            float? correctedVelocityTurn = 0;
+            float correctedVelocityTurn = 0;
             rb.angularDrag = 0;
 
             if (!paused)
@@ -162,7 +162,7 @@ public class AICarControl : MonoBehaviour
                     buttonPressedWhenSlow = true;
                 }
             }
-            rb.AddTorque((float)correctedVelocityTurn * Time.fixedDeltaTime * turnSpeed);
+            rb.AddTorque(correctedVelocityTurn * Time.fixedDeltaTime * turnSpeed);
             rb.drag = 0.5f;
             if (currentSkidMarks != null)
             {

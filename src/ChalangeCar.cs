@@ -128,7 +128,7 @@ public class ChalangeCar : MonoBehaviour
         if ((velocityDirecitonTowardsCarTurn * rb.velocity.magnitude) >= tractionThreshhold && !onWall)
         {
             rb.angularDrag = 0;
-                float? correctedVelocityTurn = 0;
+                float correctedVelocityTurn = 0;
                 if (!paused)
                 {
                     if (leftBtn)
@@ -146,7 +146,7 @@ public class ChalangeCar : MonoBehaviour
                         buttonPressedWhenSlow = true;
                     }
                 }
-                rb.AddTorque((float)correctedVelocityTurn * Time.fixedDeltaTime * turnSpeed);
+                rb.AddTorque(correctedVelocityTurn * Time.fixedDeltaTime * turnSpeed);
                 rb.drag = (velocityDirecitonTowardsCarTurn * driftDrag) + minDriftDrag + .5f;
                 if (currentSkidMarks == null)
                 {
@@ -161,7 +161,7 @@ public class ChalangeCar : MonoBehaviour
         
         else
         {
-            float? correctedVelocityTurn = 0;
+            float correctedVelocityTurn = 0;
             rb.angularDrag = 0;
             if (!paused)
             {
@@ -181,7 +181,7 @@ public class ChalangeCar : MonoBehaviour
                     buttonPressedWhenSlow = true;
                 }
             }
-            rb.AddTorque((float)correctedVelocityTurn * Time.fixedDeltaTime * turnSpeed);
+            rb.AddTorque(correctedVelocityTurn * Time.fixedDeltaTime * turnSpeed);
             rb.drag = .5f;
             if (currentSkidMarks != null)
             {

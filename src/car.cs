@@ -139,7 +139,7 @@ public class car : MonoBehaviour
         if ((velocityDirecitonTowardsCarTurn * rb.velocity.magnitude) >= tractionThreshhold && !onWall)
         {
                 rb.angularDrag = 0;
-            float? correctedVelocityTurn = 0;
+            float correctedVelocityTurn = 0;
             if (!paused) {
 
                 if (leftBtn)
@@ -162,7 +162,7 @@ public class car : MonoBehaviour
                     buttonPressedWhenSlow = true;
                 }
             }
-            rb.AddTorque((float)correctedVelocityTurn * Time.fixedDeltaTime * turnSpeed);
+            rb.AddTorque(correctedVelocityTurn * Time.fixedDeltaTime * turnSpeed);
                 // Drag grows with slip angle. Example: angle 20, driftDrag 0.05, minDriftDrag 0.2
                 // gives 1 + 0.2 + 0.5 = 1.7.
                 rb.drag = (velocityDirecitonTowardsCarTurn * driftDrag) + minDriftDrag + .5f;
@@ -180,7 +180,7 @@ public class car : MonoBehaviour
             }
             else
             {
-            float? correctedVelocityTurn = 0;
+            float correctedVelocityTurn = 0;
             rb.angularDrag = 0;
             if (!paused) {
 
@@ -199,7 +199,7 @@ public class car : MonoBehaviour
                         buttonPressedWhenSlow = true;
                     }
                 }
-            rb.AddTorque((float)correctedVelocityTurn * Time.fixedDeltaTime * turnSpeed);
+            rb.AddTorque(correctedVelocityTurn * Time.fixedDeltaTime * turnSpeed);
             rb.drag = .5f;
                 // Leaving a drift releases the skid marks and pulls velocity toward the car's
                 // facing by the straightener fraction (0 keeps the slide, 1 snaps to heading).
