@@ -89,7 +89,7 @@ public class AICarControl : MonoBehaviour
 
  
 
-        bool buttonPressedWhenSlow = false;
+        bool noSteerInput = false;
         float velocityDirecitonTowardsCarTurn = Vector3.Angle(transform.up, Vector3.Normalize(rb.velocity));
         if (!onWall)
         {
@@ -123,7 +123,7 @@ public class AICarControl : MonoBehaviour
                     }
                     else
                     {
-                        buttonPressedWhenSlow = true;
+                        noSteerInput = true;
                     }
                 }
                 rb.AddTorque(correctedVelocityTurn * Time.fixedDeltaTime * turnSpeed);
@@ -159,7 +159,7 @@ public class AICarControl : MonoBehaviour
                 }
                 else
                 {
-                    buttonPressedWhenSlow = true;
+                    noSteerInput = true;
                 }
             }
             rb.AddTorque(correctedVelocityTurn * Time.fixedDeltaTime * turnSpeed);
@@ -177,7 +177,7 @@ public class AICarControl : MonoBehaviour
 
 
 
-        if (buttonPressedWhenSlow) { rb.angularDrag = rb.drag + turnDrag; } else { rb.angularDrag = rb.drag; }
+        if (noSteerInput) { rb.angularDrag = rb.drag + turnDrag; } else { rb.angularDrag = rb.drag; }
 
 
 

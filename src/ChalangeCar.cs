@@ -115,7 +115,7 @@ public class ChalangeCar : MonoBehaviour
         {
             leftBtn = true;
         }
-        bool buttonPressedWhenSlow = false;
+        bool noSteerInput = false;
         float velocityDirecitonTowardsCarTurn = Vector3.Angle(transform.up, Vector3.Normalize(rb.velocity));
         if (!onWall)
         {
@@ -143,7 +143,7 @@ public class ChalangeCar : MonoBehaviour
                     }
                     else
                     {
-                        buttonPressedWhenSlow = true;
+                        noSteerInput = true;
                     }
                 }
                 rb.AddTorque(correctedVelocityTurn * Time.fixedDeltaTime * turnSpeed);
@@ -178,7 +178,7 @@ public class ChalangeCar : MonoBehaviour
                 }
                 else
                 {
-                    buttonPressedWhenSlow = true;
+                    noSteerInput = true;
                 }
             }
             rb.AddTorque(correctedVelocityTurn * Time.fixedDeltaTime * turnSpeed);
@@ -196,7 +196,7 @@ public class ChalangeCar : MonoBehaviour
 
 
 
-        if (buttonPressedWhenSlow) { rb.angularDrag = rb.drag + turnDrag; } else { rb.angularDrag = rb.drag; }
+        if (noSteerInput) { rb.angularDrag = rb.drag + turnDrag; } else { rb.angularDrag = rb.drag; }
 
 
 

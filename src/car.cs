@@ -119,7 +119,7 @@ public class car : MonoBehaviour
                 leftBtn = true;
             }
 
-        bool buttonPressedWhenSlow = false;
+        bool noSteerInput = false;
         // Angle in degrees between where the car points and where it moves, 0 to 180; the slip
         // value below is this angle times speed.
         float velocityDirecitonTowardsCarTurn = Vector3.Angle(transform.up, Vector3.Normalize(rb.velocity));
@@ -159,7 +159,7 @@ public class car : MonoBehaviour
                 {
                     // No steering input while drifting; the extra angular drag applied later damps
                     // the spin.
-                    buttonPressedWhenSlow = true;
+                    noSteerInput = true;
                 }
             }
             rb.AddTorque(correctedVelocityTurn * Time.fixedDeltaTime * turnSpeed);
@@ -196,7 +196,7 @@ public class car : MonoBehaviour
                     }
                     else
                     {
-                        buttonPressedWhenSlow = true;
+                        noSteerInput = true;
                     }
                 }
             rb.AddTorque(correctedVelocityTurn * Time.fixedDeltaTime * turnSpeed);
@@ -236,7 +236,7 @@ public class car : MonoBehaviour
        
             // With no steer input, angular drag exceeds linear drag by turnDrag so the car stops
             // rotating sooner.
-            if (buttonPressedWhenSlow) { rb.angularDrag = rb.drag + turnDrag; } else { rb.angularDrag = rb.drag; }
+            if (noSteerInput) { rb.angularDrag = rb.drag + turnDrag; } else { rb.angularDrag = rb.drag; }
 
         
       
