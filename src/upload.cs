@@ -36,18 +36,18 @@ public class upload : MonoBehaviour {
     /// </summary>
     public bool uploadReferal(string referal) {
         using WebClient client = new WebClient();
-        byte[] url = client.DownloadData("http://games.example/referalpeople.txt");
-        string urlString = Encoding.UTF8.GetString(url);
-        string[] list = urlString.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
-        bool switchIT = false;
+        byte[] listData = client.DownloadData("http://games.example/referalpeople.txt");
+        string listText = Encoding.UTF8.GetString(listData);
+        string[] list = listText.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+        bool listed = false;
         foreach (string p in list)
         {
             if(referal != string.Empty && filterString(p) == referal)
             {
-                switchIT = true;
+                listed = true;
             }
         }
-        if(switchIT)
+        if(listed)
         {
             // Must be set before the coroutine starts, because the coroutine reads this field.
             currentReferal = referal;
@@ -64,13 +64,13 @@ public class upload : MonoBehaviour {
     // Upload referals to the server
     IEnumerator UploadReferals() {
         // Create an xml document holding the referal
-        XmlDocument map = new XmlDocument();
+        XmlDocument referalXml = new XmlDocument();
         
         // The code is expected to hold only letters here, so the markup stays well-formed.
-        map.LoadXml("<referals>" + currentReferal+ "</referals>");
+        referalXml.LoadXml("<referals>" + currentReferal+ "</referals>");
 
         // Convert the referal xml to a byte array
-        byte[] referalData = System.Text.Encoding.UTF8.GetBytes(map.OuterXml);
+        byte[] referalData = System.Text.Encoding.UTF8.GetBytes(referalXml.OuterXml);
         
         // Create a valid random file name
         string fileName = Path.GetRandomFileName();
