@@ -315,9 +315,9 @@ public class ChalangeCar : MonoBehaviour
         if (slam > 3 && Time.time > lastCrashTime + 1)
         {
             lastCrashTime = Time.time;
-            GameObject thing = Instantiate(crash);
-            thing.GetComponent<AudioSource>().volume = (slam / 20);
-            thing.GetComponent<AudioSource>().Play();
+            GameObject crashSound = Instantiate(crash);
+            crashSound.GetComponent<AudioSource>().volume = (slam / 20);
+            crashSound.GetComponent<AudioSource>().Play();
         }
     }
 

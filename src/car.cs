@@ -349,9 +349,9 @@ public class car : MonoBehaviour
         if (slam > 3&&Time.time > lastCrashTime + 1&&!pit)
         {
             lastCrashTime = Time.time;
-            GameObject thing = Instantiate(crash);
-            thing.GetComponent<AudioSource>().volume = (slam / 20);
-            thing.GetComponent<AudioSource>().Play();
+            GameObject crashSound = Instantiate(crash);
+            crashSound.GetComponent<AudioSource>().volume = (slam / 20);
+            crashSound.GetComponent<AudioSource>().Play();
         }
     }
 
