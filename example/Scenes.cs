@@ -83,13 +83,6 @@ public static class Scenes
         return (T)c;
     }
 
-    static GameObject Crash()
-    {
-        GameObject crash = Make("crash", 0, 0);
-        crash.AddComponent<AudioSource>();
-        return crash;
-    }
-
     static GameObject Button(string name)
     {
         GameObject button = Make(name, 0, 0);
@@ -104,7 +97,7 @@ public static class Scenes
         car player = Car<car>("car", -10, -20);
         player.left = KeyCode.LeftArrow;
         player.right = KeyCode.RightArrow;
-        player.crash = Crash();
+        player.crash = Sound("crash").gameObject;
         GameObject cam = Make("camera", -10, -20);
         CamFollow follow = cam.AddComponent<CamFollow>();
         follow.tightness = 0.1f;
@@ -117,9 +110,7 @@ public static class Scenes
         manager.placeCoins = new[] { 100, 50, 20 };
         manager.tutorialScene = "tutorial";
         player.manager = manager;
-        GameObject music = Make("music", 0, 0);
-        music.AddComponent<AudioSource>();
-        music.AddComponent<MusicStart>().timeTillStart = 2;
+        Sound("music").gameObject.AddComponent<MusicStart>().timeTillStart = 2;
         Make("referals", 0, 0).AddComponent<upload>();
     }
 
@@ -139,7 +130,7 @@ public static class Scenes
         player.right = KeyCode.RightArrow;
         player.paused = true;
         player.TargetLaps = 2;
-        player.crash = Crash();
+        player.crash = Sound("crash").gameObject;
         GameObject finish = Make("finish screen", 0, 0);
         player.positionUI = finish.AddComponent<TextMeshProUGUI>();
         finish.SetActive(false);
